@@ -192,8 +192,8 @@ namespace WebPage {
 					decimal	share_max = 0;
 					for ( i=0 ; i<sites.Count ; i++ ) {
 						SiteItem	item = sites[i] as SiteItem;
-						// Difference between target and current share
-						decimal		diff = item.share - site_share[i];
+						// Difference between target and current share, both as fractions
+						decimal		diff = item.share / 100 - site_share[i];
 						if ( i == 0 || share_max < diff ) {
 							j = i;
 							share_max = diff;
