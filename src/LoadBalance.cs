@@ -183,7 +183,7 @@ namespace WebPage {
 					// With no traffic yet, every current share stays 0.
 					if ( total_count > 0 ) {
 						for ( i=0 ; i<sites.Count ; i++ ) {
-							site_share[i] = ( decimal )site_count[i] / ( decimal ) total_count;
+							site_share[i] = ( decimal )site_count[i] / total_count;
 						} // for
 					} // if
 
@@ -207,7 +207,7 @@ namespace WebPage {
 					site_count[j]++;
 					total_count++;
 					for ( i=0 ; i<sites.Count ; i++ ) {
-						site_share[i] = ( decimal )site_count[i] / ( decimal ) total_count;
+						site_share[i] = ( decimal )site_count[i] / total_count;
 					} // for
 
 					// Update counters
