@@ -108,8 +108,7 @@ namespace WebPage {
 			// The CRC of the whole XML keys the counters, so any edit to the configuration, even
 			// whitespace, starts fresh counts for the day.
 			string	config_version = crc.CRC.ToString( "X" ).PadLeft( 8 , '0' );
-			DateTime	t = DateTime.Now;
-			DateTime	d0 = t.Date;
+			DateTime	d0 = DateTime.Now.Date;
 
 			// Data folder
 			// . Monthly MS Access file
@@ -245,8 +244,6 @@ namespace WebPage {
 
 		protected string ConnectString( DataAccess data_access , string data_name , string data_password ) {
 
-			string	connect = string.Empty;
-
 			// Limit access to database:  Read | ReadWrite | Exclusive
 			string	mode = string.Empty;
 			// Jet mode values: 1 read, 3 read/write, 12 exclusive; an unlisted value leaves Mode
@@ -263,11 +260,10 @@ namespace WebPage {
 					break;
 			} // switch
 
-			connect = "Provider=Microsoft.Jet.OLEDB.4.0; "
+			return "Provider=Microsoft.Jet.OLEDB.4.0; "
 				+ "Data Source=" + data_name + "; "
 				+ "Mode=" + mode + "; "
 				+ "Jet OLEDB:Database Password=" + data_password + ";";
-			return connect;
 		} // ConnectString()
 
 		/// <summary>
