@@ -108,15 +108,15 @@ namespace WebPage {
 			// The CRC of the whole XML keys the counters, so any edit to the configuration, even
 			// whitespace, starts fresh counts for the day.
 			string	config_version = crc.CRC.ToString( "X" ).PadLeft( 8 , '0' );
-			DateTime	d0 = DateTime.Now.Date;
+			DateTime	today = DateTime.Now.Date;
 
 			// Data folder
 			// . Monthly MS Access file
 			string	data_path = Path.GetFullPath( data_folder ) + Path.DirectorySeparatorChar;
 			// One file per month, e.g. 2024-03.mdb; a missing file is copied from the embedded
 			// LoadBalance.mdb.
-			string	data_file = d0.Year.ToString() + "-" + 
-				d0.Month.ToString().PadLeft( 2 , '0' ) + ".mdb";
+			string	data_file = today.Year.ToString() + "-" + 
+				today.Month.ToString().PadLeft( 2 , '0' ) + ".mdb";
 			string	data_name = data_path + data_file;
 
 			// Create data file, if not found, from resource
@@ -147,7 +147,7 @@ namespace WebPage {
 				while ( true ) {
 					query = "SELECT * FROM `" + table + 
 						"` WHERE `ConfigVersion` = '" + config_version
-						+ "' AND `TrafficDate` = #" + d0.ToString( "yyyy-MM-dd" ) + "#";
+						+ "' AND `TrafficDate` = #" + today.ToString( "yyyy-MM-dd" ) + "#";
 					OleDbCommand	cmd = new OleDbCommand( query , cn , xa );
 					da = new OleDbDataAdapter( cmd );
 					OleDbCommandBuilder	cb = new OleDbCommandBuilder( da );
@@ -160,7 +160,7 @@ namespace WebPage {
 					if ( dt.Rows.Count > 0 ) break;
 					string	query_add = "INSERT INTO `" + table + 
 						"` (`ConfigVersion`, `TrafficDate`) VALUES ('" + config_version
-						+ "', #" + d0.ToString( "yyyy-MM-dd" ) + "#)";
+						+ "', #" + today.ToString( "yyyy-MM-dd" ) + "#)";
 					OleDbCommand	cmd_add = new OleDbCommand( query_add , cn , xa );
 					cmd_add.ExecuteNonQuery();
 				}
@@ -188,14 +188,14 @@ namespace WebPage {
 
 					// On target?
 					int		j = 0;
-					decimal	share_max = 0;
+					decimal	diff_max = 0;
 					for ( i=0 ; i<sites.Count ; i++ ) {
 						SiteItem	item = sites[i] as SiteItem;
 						// Difference between target and current share, both as fractions
 						decimal		diff = item.share / 100 - site_share[i];
-						if ( i == 0 || share_max < diff ) {
+						if ( i == 0 || diff_max < diff ) {
 							j = i;
-							share_max = diff;
+							diff_max = diff;
 						} // if
 					} // for
 
